@@ -1,0 +1,9 @@
+namespace Updater.ViewModels
+{
+    public class UpToDateViewModel
+    {
+        public UpToDateViewModel()
+        {
+        }
+    }
+}

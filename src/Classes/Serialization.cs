@@ -22,7 +22,7 @@ namespace Updater.Classes
             }
         }
 
-        public static object DeserializeJson(string json, Type type, Type[] knownTypes)
+        public static object DeserializeJson(string json, Type type, Type[] knownTypes = null)
         {
             using (var ms = new MemoryStream(Encoding.UTF8.GetBytes(json)))
             {

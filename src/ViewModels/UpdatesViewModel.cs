@@ -64,8 +64,9 @@ namespace Updater.ViewModels
                 this.RaisePropertyChanged(vm => vm.SelectedUpdate);
                 if (_selectedUpdate == null)
                     return;
-                if (_selectedUpdate.Description == null)
-                    LoaderOfUpdates.LoadFileAsync(_selectedUpdate.UpdatePath, Config.DescriptionFileName, DescriptionFileLoadResult,
+                var update = _selectedUpdate;
+                if (update.Description == null)
+                    LoaderOfUpdates.LoadFileAsync(update.UpdatePath, Config.DescriptionFileName, stream => DescriptionFileLoadResult(update, stream),
                         DescriptionFileLoadError);
             }
         }
@@ -75,11 +76,11 @@ namespace Updater.ViewModels
 
         }
 
-        private void DescriptionFileLoadResult(Stream stream)
+        private void DescriptionFileLoadResult(UpdateViewModel update, Stream stream)
         {
             using (var sr = new StreamReader(stream))
             {
-                _selectedUpdate.Description = sr.ReadToEnd();
+                update.Description = sr.ReadToEnd();
             }
         }
 

@@ -10,7 +10,7 @@ namespace Updater.Tests
     public class UpdatesViewModelTests
     {
         [Fact]
-        public void UpdateAddedIsSelectedAndShowsItsDescription()
+        public void UpdateAddedIsSelectedAndGetsItsDescription()
         {
             var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "2.6");
             Directory.CreateDirectory(folder);
@@ -26,6 +26,8 @@ namespace Updater.Tests
 
             Assert.Same(update, updates.SelectedUpdate);
             Assert.True(updates.CanInstallUpdates());
+            // The description still loading belongs to the update it was asked for.
+            updates.SelectedUpdate = null;
             Assert.True(SpinWait.SpinUntil(() => update.Description != null, TimeSpan.FromSeconds(10)));
             Assert.Equal("Fixed the download.", update.Description);
             Directory.Delete(Path.GetDirectoryName(folder), true);

@@ -45,12 +45,12 @@ namespace Updater
             urls = new List<string>
                 {
                     $"{options.Address}/{options.Path}/{options.Version.Major}.{options.Version.Minor}/", //требуемая версия программы
-                    $"{options.Address}/{options.Path}/NewRelease/", //последняя официально опубликованная версия
+                    $"{options.Address}/{options.Path}/{Config.NewReleasePath}/", //последняя официально опубликованная версия
                 };
             // The test folder is checked only when IsTest is set, and it always comes last.
             if (options.IsTest)
             {
-                urls.Add($"{options.Address}/{options.Path}/TestRelease/"); //последняя тестовая версия
+                urls.Add($"{options.Address}/{options.Path}/{Config.TestReleasePath}/"); //последняя тестовая версия
             }
 
             vm.GetUpdates(urls);

@@ -46,12 +46,10 @@ namespace Updater.ViewModels
 
         public void GetUpdates(IEnumerable<string> paths)
         {
-            var updaters = new List<UpdaterClass>();
             var tasks = new List<Task<UpdaterClass>>();
             foreach (var path in paths)
             {
                 var updater = new UpdaterClass(path, "Update");
-                updaters.Add(updater);
                 var task = Task.Factory.FromAsync(updater.BeginOpenFile, updater.EndOpenFile, "config.cfg", null)
                     .ContinueWith(t => updater.AnalyzeConfigFile(t.Result),TaskContinuationOptions.OnlyOnRanToCompletion)
                     .ContinueWith(t => updater);

@@ -27,7 +27,7 @@ namespace Updater.Classes
             using (var ms = new MemoryStream(Encoding.UTF8.GetBytes(json)))
             {
                 var ser = new DataContractJsonSerializer(type, knownTypes);
-                return @ser.ReadObject(ms);
+                return ser.ReadObject(ms);
             }
         }
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using Jalmenex.Updater;
 using DevExpress.Mvvm.DataAnnotations;
-using UpdaterClass = Jalmenex.Updater.LoaderOfUpdates;
 
 namespace Updater.ViewModels
 {
@@ -22,7 +21,7 @@ namespace Updater.ViewModels
 
         public void Retry()
         {
-            var tasks = new List<Task<UpdaterClass>>();
+            var tasks = new List<Task<LoaderOfUpdates>>();
             foreach (var updater in _updaters)
             {
                 var task = Task.Factory.FromAsync(updater.BeginOpenFile, updater.EndOpenFile, "config.cfg", null)

@@ -20,7 +20,7 @@ namespace Updater.ViewModels
     {
         private readonly CommandLineOptions _options;
         private IServiceContainer _serviceContainer;
-        public virtual object ContentViewModels { get; set; } =  ViewModelSource.Create<LoadingUpdatesInfoViewModel>();
+        public virtual object ContentViewModel { get; set; } =  ViewModelSource.Create<LoadingUpdatesInfoViewModel>();
         private readonly UpdatesViewModel _updatesViewModel;
         private bool _updateNotificationSettings;
         private readonly string _appName;
@@ -62,7 +62,7 @@ namespace Updater.ViewModels
         {
             if (!tasks.Select(task => task.Result).Select(updater => updater.GetExecutableParameters()).Where(par => par.Any()).ToArray().Any())
             {
-                ContentViewModels = ViewModelSource.Create(() => new UpdateInfoDownloadErrorViewModel(tasks.Select(task => task.Result), this));
+                ContentViewModel = ViewModelSource.Create(() => new UpdateInfoDownloadErrorViewModel(tasks.Select(task => task.Result), this));
                 return;
             }
             foreach (var updater in tasks.Select(task => task.Result))
@@ -79,10 +79,10 @@ namespace Updater.ViewModels
             }
             if (_updatesViewModel.Updates.Any())
             {
-                ContentViewModels = _updatesViewModel;
+                ContentViewModel = _updatesViewModel;
                 return;
             }
-            ContentViewModels = new UpToDateViewModel();
+            ContentViewModel = new UpToDateViewModel();
         }
 
         public bool UpdateNotificationSettings
